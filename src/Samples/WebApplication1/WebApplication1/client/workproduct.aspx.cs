@@ -7,7 +7,6 @@ using System.Web.UI.WebControls;
 using System.Data.SqlClient;
 using System.Data;
 using Syncfusion.JavaScript;
-using Syncfusion.JavaScript.DataSources;
 using Syncfusion.JavaScript.Web;
 using System.Web.Services;
 
@@ -38,6 +37,10 @@ namespace WebApplication1
             }
             ProductGrid.DataSource = product;
             ProductGrid.DataBind();
+            if ((List<Materials>)Session["MaterialDataSource"] != null)
+                material = (List<Materials>)Session["MaterialDataSource"];
+            MaterialGrid.DataSource = material;
+            MaterialGrid.DataBind();
         }
         #region
         [Serializable]
@@ -247,15 +250,15 @@ namespace WebApplication1
                 materialRecord = new Materials { };
                 foreach (KeyValuePair<string, object> keyval in dict)
                 {
-                    if (keyval.Key == "Productcode")
+                    if (keyval.Key == "Materialcode")
                     {
-                        materialRecord = Results.Where(p => p.Productcode == (int)keyval.Value).FirstOrDefault();
-                        materialRecord.Productcode = Convert.ToInt32(keyval.Value);
+                        materialRecord = Results.Where(p => p.Materialcode == (int)keyval.Value).FirstOrDefault();
+                        materialRecord.Materialcode = Convert.ToInt32(keyval.Value);
                     }
                     else if (keyval.Key == "Materialname")
                         materialRecord.Materialname = Convert.ToString(keyval.Value);
-                    else if (keyval.Key == "Materialcode")
-                        materialRecord.Materialcode = Convert.ToInt16(keyval.Value);
+                    else if (keyval.Key == "Productcode")
+                        materialRecord.Productcode = Convert.ToInt32(keyval.Value);
                    
                 }
             }
@@ -268,6 +271,10 @@ namespace WebApplication1
                         newup.Materialcode = Convert.ToInt32(keyval.Value);
                     else if (keyval.Key == "Materialname")
                         newup.Materialname = Convert.ToString(keyval.Value);
+                    else if (keyval.Key == "Productcode")
+                        newup.Productcode = Convert.ToInt32(keyval.Value);
+                    else if (keyval.Key == "Productname")
+                        newup.Productname = Convert.ToString(keyval.Value);
                 }
                 Results.Insert(0, newup);
             }
@@ -287,11 +294,14 @@ namespace WebApplication1
             MaterialGrid.DataBind();
         }
        
-         [WebMethod]
+         [WebMethod(EnableSession = true)]
         [System.Web.Script.Services.ScriptMethod(ResponseFormat = System.Web.Script.Services.ResponseFormat.Json)]
         public static List<Materials> ButtonQueries(string currentTarget, List<object> selectedRecord, int selectedIndex)
         {
             List<Materials> craftsmanListRecord =new List<Materials>();
+            List<Materials> materials = HttpContext.Current.Session["MaterialDataSource"] as List<Materials>;
+            foreach (Dictionary<string, object> record in selectedRecord)
+                craftsmanListRecord.AddRange(materials.Where(m => m.Productcode == Convert.ToInt32(record["Productcode"])));
 
             return craftsmanListRecord;
         }
