@@ -298,12 +298,12 @@ namespace WebApplication1
         [System.Web.Script.Services.ScriptMethod(ResponseFormat = System.Web.Script.Services.ResponseFormat.Json)]
         public static List<Materials> ButtonQueries(string currentTarget, List<object> selectedRecord, int selectedIndex)
         {
-            List<Materials> craftsmanListRecord =new List<Materials>();
+            List<Materials> selectedMaterials =new List<Materials>();
             List<Materials> materials = HttpContext.Current.Session["MaterialDataSource"] as List<Materials>;
             foreach (Dictionary<string, object> record in selectedRecord)
-                craftsmanListRecord.AddRange(materials.Where(m => m.Productcode == Convert.ToInt32(record["Productcode"])));
+                selectedMaterials.AddRange(materials.Where(m => m.Productcode == Convert.ToInt32(record["Productcode"])));
 
-            return craftsmanListRecord;
+            return selectedMaterials;
         }
         #endregion
     }
