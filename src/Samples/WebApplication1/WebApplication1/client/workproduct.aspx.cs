@@ -179,17 +179,17 @@ namespace WebApplication1
             }
             else if (eventType == "endAdd")
             {
-                Products newup = new Products { };
+                Products newProduct = new Products { };
                 foreach (KeyValuePair<string, object> keyval in dict)
                 {
                     if (keyval.Key == "Productcode")
-                        newup.Productcode = Convert.ToInt32(keyval.Value);
+                        newProduct.Productcode = Convert.ToInt32(keyval.Value);
                     else if (keyval.Key == "Productname")
-                        newup.Productname = Convert.ToString(keyval.Value);
+                        newProduct.Productname = Convert.ToString(keyval.Value);
                     else if (keyval.Key == "Type")
-                        newup.Type = Convert.ToString(keyval.Value);
+                        newProduct.Type = Convert.ToString(keyval.Value);
                 }
-                Results.Insert(0, newup);
+                Results.Insert(0, newProduct);
             }
             else if (eventType == "endDelete")
             {
@@ -264,19 +264,19 @@ namespace WebApplication1
             }
             else if (eventType == "endAdd")
             {
-                Materials newup = new Materials { };
+                Materials newMaterial = new Materials { };
                 foreach (KeyValuePair<string, object> keyval in dict)
                 {
                     if (keyval.Key == "Materialcode")
-                        newup.Materialcode = Convert.ToInt32(keyval.Value);
+                        newMaterial.Materialcode = Convert.ToInt32(keyval.Value);
                     else if (keyval.Key == "Materialname")
-                        newup.Materialname = Convert.ToString(keyval.Value);
+                        newMaterial.Materialname = Convert.ToString(keyval.Value);
                     else if (keyval.Key == "Productcode")
-                        newup.Productcode = Convert.ToInt32(keyval.Value);
+                        newMaterial.Productcode = Convert.ToInt32(keyval.Value);
                     else if (keyval.Key == "Productname")
-                        newup.Productname = Convert.ToString(keyval.Value);
+                        newMaterial.Productname = Convert.ToString(keyval.Value);
                 }
-                Results.Insert(0, newup);
+                Results.Insert(0, newMaterial);
             }
             else if (eventType == "endDelete")
             {
