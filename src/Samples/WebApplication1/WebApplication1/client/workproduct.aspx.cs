@@ -26,7 +26,7 @@ namespace WebApplication1
         List<Materials> material = new List<Materials>();
         void BindDataSource()
         {
-            if ((List<Products>)Session["DialogDataSource"] == null)
+            if (Session["DialogDataSource"] == null)
             {
                 product.Add(new Products(10001, "ALFKI",string.Empty));
                 product.Add(new Products(10002,"ANATR", string.Empty));                
@@ -37,7 +37,7 @@ namespace WebApplication1
             }
             ProductGrid.DataSource = product;
             ProductGrid.DataBind();
-            if ((List<Materials>)Session["MaterialDataSource"] != null)
+            if (Session["MaterialDataSource"] != null)
                 material = (List<Materials>)Session["MaterialDataSource"];
             MaterialGrid.DataSource = material;
             MaterialGrid.DataBind();
@@ -128,7 +128,7 @@ namespace WebApplication1
         /// <param name="e">GridEventArgs e value</param>     
         protected void EditEvents_ServerEditRow(object sender, GridEventArgs e)
         {
-            EditAction(e.EventType, ((Dictionary<string, object>)e.Arguments)["data"]);
+            EditAction(e.EventType, e.Arguments["data"]);
         }
 
         /// <summary>
@@ -138,7 +138,7 @@ namespace WebApplication1
         /// <param name="e">GridEventArgs e value</param>
         protected void EditEvents_ServerAddRow(object sender, GridEventArgs e)
         {
-            EditAction(e.EventType, ((Dictionary<string, object>)e.Arguments)["data"]);
+            EditAction(e.EventType, e.Arguments["data"]);
         }
 
         /// <summary>
@@ -148,7 +148,7 @@ namespace WebApplication1
         /// <param name="e">GridEventArgs e value</param>
         protected void EditEvents_ServerDeleteRow(object sender, GridEventArgs e)
         {
-            EditAction(e.EventType, ((Dictionary<string, object>)e.Arguments)["data"]);
+            EditAction(e.EventType, e.Arguments["data"]);
         }
 
         /// <summary>
@@ -197,7 +197,7 @@ namespace WebApplication1
                 {
                     if (keyval.Key == "Productcode")
                     {
-                        productRecord = (Products)Results.Where(p => p.Productcode == (int)keyval.Value).FirstOrDefault();
+                        productRecord = Results.Where(p => p.Productcode == (int)keyval.Value).FirstOrDefault();
                         Results.Remove(productRecord);
                     }
                 }
@@ -212,7 +212,7 @@ namespace WebApplication1
 
         protected void EditMaterial_ServerEditRow(object sender, GridEventArgs e)
         {
-            EditActionMaterial(e.EventType, ((Dictionary<string, object>)e.Arguments)["data"]);
+            EditActionMaterial(e.EventType, e.Arguments["data"]);
         }
 
         /// <summary>
@@ -222,7 +222,7 @@ namespace WebApplication1
         /// <param name="e">GridEventArgs e value</param>
         protected void EditMaterial_ServerAddRow(object sender, GridEventArgs e)
         {
-            EditActionMaterial(e.EventType, ((Dictionary<string, object>)e.Arguments)["data"]);
+            EditActionMaterial(e.EventType, e.Arguments["data"]);
         }
 
         /// <summary>
@@ -232,7 +232,7 @@ namespace WebApplication1
         /// <param name="e">GridEventArgs e value</param>
         protected void EditMaterial_ServerDeleteRow(object sender, GridEventArgs e)
         {
-            EditActionMaterial(e.EventType, ((Dictionary<string, object>)e.Arguments)["data"]);
+            EditActionMaterial(e.EventType, e.Arguments["data"]);
         }
 
         /// <summary>
@@ -284,7 +284,7 @@ namespace WebApplication1
                 {
                     if (keyval.Key == "Materialcode")
                     {
-                        materialRecord = (Materials)Results.Where(p => p.Materialcode == (int)keyval.Value).FirstOrDefault();
+                        materialRecord = Results.Where(p => p.Materialcode == (int)keyval.Value).FirstOrDefault();
                         Results.Remove(materialRecord);
                     }
                 }
